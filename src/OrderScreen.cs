@@ -279,9 +279,7 @@ public class OrderScreen : MonoBehaviour
 
             timeStop = true;
 
-            // The displayed value uses factor 2 while the value added uses 4, so the shown and
-            // stored points differ by half.
-            scoreScreen.AddItem("<color=yellow>" + successCount + "</color> products delivered in <color=yellow>" + dayTime.ToString() + "</color> time units. <color=#50FF0BFF>" + (successCount * 2f * (30f / dayTime)) + " customer satisfaction</color> points added!", "green");
+            scoreScreen.AddItem("<color=yellow>" + successCount + "</color> products delivered in <color=yellow>" + dayTime.ToString() + "</color> time units. <color=#50FF0BFF>" + (successCount * 4f * (30f / dayTime)) + " customer satisfaction</color> points added!", "green");
             points += successCount * 4f * (30f / dayTime);
 
             if (restCount > 0)
