@@ -14,7 +14,7 @@ namespace UnityEngine {
     /// </summary>
     public static class Engine {
         internal static readonly List<GameObject> objects = new List<GameObject>();
-        internal static readonly List<Object> doomed = new List<Object>();
+        internal static readonly List<GameObject> doomed = new List<GameObject>();
         static List<Coroutine> routines = new List<Coroutine>();
         static readonly Dictionary<(Type, string), MethodInfo> messages = new Dictionary<(Type, string), MethodInfo>();
         static bool loading;
@@ -45,8 +45,8 @@ namespace UnityEngine {
             }
             ForEach("LateUpdate");
             Input.EndFrame();
-            foreach (Object o in doomed.ToList()) {
-                Remove(o);
+            foreach (GameObject g in doomed.ToList()) {
+                Remove(g);
             }
             doomed.Clear();
             if (SceneManager.pending != null) {
@@ -78,18 +78,13 @@ namespace UnityEngine {
             return false;
         }
 
-        static void Remove(Object o) {
-            if (o is GameObject g) {
-                g.transform.parent?.children.Remove(g.transform);
-                foreach (Transform t in g.GetComponentsInChildren<Transform>(true)) {
-                    objects.Remove(t.gameObject);
-                    t.gameObject.destroyed = true;
-                    t.gameObject.components.ForEach(c => c.destroyed = true);
-                }
-            } else if (o is Component c) {
-                c.gameObject.components.Remove(c);
+        static void Remove(GameObject g) {
+            g.transform.parent?.children.Remove(g.transform);
+            foreach (Transform t in g.GetComponentsInChildren<Transform>(true)) {
+                objects.Remove(t.gameObject);
+                t.gameObject.destroyed = true;
+                t.gameObject.components.ForEach(c => c.destroyed = true);
             }
-            o.destroyed = true;
         }
 
         static void Load(Action build) {

@@ -19,7 +19,7 @@ namespace UnityEngine {
         public static bool operator !=(Object a, Object b) => !(a == b);
         public override string ToString() => name;
 
-        public static void Destroy(Object o) => Engine.doomed.Add(o);
+        public static void Destroy(GameObject o) => Engine.doomed.Add(o);
 
         /// <summary>
         /// Clones the whole hierarchy: new components take the original's public fields, references
@@ -106,13 +106,10 @@ namespace UnityEngine {
             return c;
         }
 
-        public T AddComponent<T>() where T : Component, new() {
-            T c = (T)Attach(new T());
-            if (c is MonoBehaviour && activeInHierarchy) {
-                Engine.Wake(this);
-            }
-            return c;
-        }
+        /// <summary>
+        /// For the host's scene builder: the scene wakes once it is built.
+        /// </summary>
+        public T AddComponent<T>() where T : Component, new() => (T)Attach(new T());
 
         public T GetComponent<T>() => components.OfType<T>().FirstOrDefault();
         public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
@@ -194,8 +191,6 @@ namespace UnityEngine {
         public float localAngle;
 
         public Transform parent { get => up; set => SetParent(value); }
-        public int childCount => children.Count;
-        public Transform GetChild(int i) => children[i];
 
         public float angle {
             get => up is null ? localAngle : up.angle + localAngle;
