@@ -160,11 +160,12 @@ namespace UnityEngine {
             }
 
             var colliders = All<Collider2D>();
+            var bodies = colliders.Select(c => c.attachedRigidbody).ToList();
             var now = new HashSet<(Collider2D, Collider2D)>();
             for (int i = 0; i < colliders.Count; i++) {
                 for (int k = i + 1; k < colliders.Count; k++) {
                     Collider2D a = colliders[i], b = colliders[k];
-                    if ((a.isTrigger || b.isTrigger) && a.attachedRigidbody != b.attachedRigidbody && a.Overlaps(b)) {
+                    if ((a.isTrigger || b.isTrigger) && bodies[i] != bodies[k] && a.Overlaps(b)) {
                         now.Add((a, b));
                         Tell(a, b, touching.Contains((a, b)) ? "OnTriggerStay2D" : "OnTriggerEnter2D");
                     }
