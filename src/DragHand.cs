@@ -21,7 +21,7 @@ public class DragHand : MonoBehaviour {
 
     public GameObject infoTextWindow;
     public Text infoText, infoTitle;
-    public float showIntoTextTime;
+    public float showInfoTextTime;
 
     private void Awake() {
         dragSpring = GetComponent<SpringJoint2D>();
@@ -36,7 +36,7 @@ public class DragHand : MonoBehaviour {
 
     private void Update() {
         //Close infotext after sometime
-        if (Time.timeSinceLevelLoad - showIntoTextTime > 20) {
+        if (Time.timeSinceLevelLoad - showInfoTextTime > 20) {
             infoTextWindow.SetActive(false);
         }
     }
@@ -68,7 +68,7 @@ public class DragHand : MonoBehaviour {
         }
 
         infoTextWindow.SetActive(true);
-        showIntoTextTime = Time.timeSinceLevelLoad;
+        showInfoTextTime = Time.timeSinceLevelLoad;
 
         string text = String.Empty;
         // Bands are upper-inclusive, so 10 reads COLD and 10.01 reads AMBIENT.
@@ -192,8 +192,7 @@ public class DragHand : MonoBehaviour {
         }
         Vector3 min = da.ClosestPoint(db.min), max = da.ClosestPoint(db.max);
         Vector3 s = max - min;
-        float sk = s.x * s.y;
-        return sk / (db.size.x * db.size.y);
+        return s.x * s.y / (db.size.x * db.size.y);
     }
     public static float Overlap(KitchenItem a, KitchenItem b) {
         if (!a || !b) {
