@@ -8,11 +8,11 @@ public class FurnaceButton : MonoBehaviour, IPointerClickHandler, IPointerUpHand
     /// sets it to 20. Inactive particle objects are included so they can be turned back on.
     /// </summary>
     public void OnPointerClick(PointerEventData eventData) {
-        KitchenItem FurnaceItem = GetComponentInParent<KitchenItem>();
-        foreach (ParticleSystem ps in FurnaceItem.GetComponentsInChildren<ParticleSystem>(true)) {
+        KitchenItem furnaceItem = GetComponentInParent<KitchenItem>();
+        foreach (ParticleSystem ps in furnaceItem.GetComponentsInChildren<ParticleSystem>(true)) {
             ps.gameObject.SetActive(toggle);
         }
-        FurnaceItem.temperature = toggle ? 200 : 20;
+        furnaceItem.temperature = toggle ? 200 : 20;
     }
     public void OnPointerUp(PointerEventData eventData) {
 
