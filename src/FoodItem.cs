@@ -55,7 +55,7 @@ public class FoodItem : MonoBehaviour {
         if (chopped > 1) {
             chopPartsLeft--;
             chopped = 0;
-            KitchenItem newItem = (UnityEngine.Object.Instantiate(chopItemPrefab) as GameObject).GetComponent<KitchenItem>();
+            KitchenItem newItem = Instantiate(chopItemPrefab).GetComponent<KitchenItem>();
             newItem.transform.position = transform.position;
             newItem.transform.SetParent(DragHand.inst.kitchen.transform.Find("Items"));
             // Pieces fly opposite to the knife's motion at 5..15 units/s.
@@ -70,7 +70,7 @@ public class FoodItem : MonoBehaviour {
         // detached first so its surface's list drops it.
         if (chopPartsLeft == 0) {
             if (chopItemRestPrefab) {
-                KitchenItem newItem = (UnityEngine.Object.Instantiate(chopItemRestPrefab) as GameObject).GetComponent<KitchenItem>();
+                KitchenItem newItem = Instantiate(chopItemRestPrefab).GetComponent<KitchenItem>();
                 newItem.transform.position = transform.position;
                 newItem.transform.SetParent(DragHand.inst.kitchen.transform.Find("Items"));
                 newItem.GetComponent<Rigidbody2D>().velocity = direction.normalized * -1 * UnityEngine.Random.Range(0.5f, 2);
