@@ -371,7 +371,7 @@ public class OrderScreen : MonoBehaviour
                 // Only top-level delivered items count as burgers, meaning items with no placedOn
                 // that carry a bun top, a bun bottom and meat somewhere in GetAllItems.
                 successCount = delivered.GetComponentsInChildren<KitchenItem>().Where(x =>
-                        (x.placedOn) == null &&
+                        x.placedOn == null &&
                         x.GetAllItems().Where(n =>
                             n.typeName == "Bun Top").Count() > 0 &&
                         x.GetAllItems().Where(n =>
