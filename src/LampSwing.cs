@@ -14,7 +14,7 @@ public class LampSwing : MonoBehaviour {
             return;
         }
         if (Time.timeSinceLevelLoad - lastSwing > swingTime) {
-            GetComponent<Rigidbody2D>().AddRelativeForce(UnityEngine.Random.insideUnitCircle * swingForce, ForceMode2D.Impulse);
+            GetComponent<Rigidbody2D>().AddRelativeForce(Random.insideUnitCircle * swingForce, ForceMode2D.Impulse);
             lastSwing = Time.timeSinceLevelLoad;
             swingTime = Random.Range(5f, 20f);
         }
